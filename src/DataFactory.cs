@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using System.IO;
+
+namespace ComponentAnalysisEditor {
+    /// <summary>
+    /// Registry that picks a reader or writer by file extension, as returned by Path.GetExtension
+    /// including the dot, for example ".xlsx". Keys are compared case-sensitively, so ".XLSX" needs
+    /// its own registration.
+    /// </summary>
+    public class DataFactory {
+        private Dictionary<string, IDataReader> dataReaderMap = new Dictionary<string, IDataReader>();
+        private Dictionary<string, IDataWriter> dataWriterMap = new Dictionary<string, IDataWriter>();
+        private Dictionary<string, IAreaReader> areaReaderMap = new Dictionary<string, IAreaReader>();
+        private Dictionary<string, IAreaWriter> areaWriterMap = new Dictionary<string, IAreaWriter>();
+
+        private static DataFactory instance;
+        /// <summary>
+        /// Lazily created on first access with no locking, so the first access is expected to come
+        /// from a single thread.
+        /// </summary>
+        public static DataFactory Instance {
+            get {
+                if (instance == null) {
+                    instance = new DataFactory();
+                }
+                return instance;
+            }
+        }
+        /// <summary>
+        /// The first registration for an extension wins; a later one for the same key is refused
+        /// and returns false instead of replacing it.
+        /// </summary>
+        public bool RegisterDataReader(string extenstion, IDataReader reader) {
+            if (dataReaderMap.ContainsKey(extenstion)) {
+                return false;
+            }
+            dataReaderMap.Add(extenstion, reader);
+            return true;
+        }
+        public bool RegisterDataWriter(string extenstion, IDataWriter writer) {
+            if (dataWriterMap.ContainsKey(extenstion)) {
+                return false;
+            }
+            dataWriterMap.Add(extenstion, writer);
+            return true;
+        }
+        public bool RegisterAreaReader(string extenstion, IAreaReader reader) {
+            if (areaReaderMap.ContainsKey(extenstion)) {
+                return false;
+            }
+            areaReaderMap.Add(extenstion, reader);
+            return true;
+        }
+        public bool RegisterAreaWriter(string extenstion, IAreaWriter writer) {
+            if (areaWriterMap.ContainsKey(extenstion)) {
+                return false;
+            }
+            areaWriterMap.Add(extenstion, writer);
+            return true;
+        }
+        /// <summary>
+        /// Returns null when no reader is registered for the extension, and also whatever null the
+        /// reader itself returns on failure.
+        /// </summary>
+        public Sample ReadSample(string filePath) {
+            var extension = Path.GetExtension(filePath);
+            if (dataReaderMap.TryGetValue(extension, out var reader)) {
+                return reader.ReadSample(filePath);
+            }
+            return null;
+        }
+        /// <summary>
+        /// Returns false when no reader matches the extension; otherwise returns the reader's own
+        /// result.
+        /// </summary>
+        public bool ReadArea(ref List<Sample> samples, string filePath) {
+            var extention = Path.GetExtension(filePath);
+            if (areaReaderMap.TryGetValue(extention, out var reader)) {
+                return reader.ReadArea(ref samples, filePath);
+            }
+
+            return false;
+        }
+        /// <summary>
+        /// Returns false in every case, including after a successful write, so the result cannot
+        /// tell success from failure.
+        /// </summary>
+        public bool WriteArea(List<Sample> samples, string filePath) {
+            var extension = Path.GetExtension(filePath);
+            if (areaWriterMap.TryGetValue(extension, out var writer)) {
+                writer.WriteArea(samples, filePath);
+            } else {
+                return false;
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ComponentAnalysisEditor {
+    /// <summary>
+    /// Implements no members.
+    /// </summary>
+    class SimpleDataWriter : IDataWriter {
+    }
+}
