@@ -348,7 +348,7 @@ namespace ComponentAnalysisEditor
 
             if (lisencefile == true)
             {
-                Window2 editSpreadWindow = new Window2();
+                Window1 editSpreadWindow = new Window1();
                 editSpreadWindow.Show();
             }
         }

@@ -2,9 +2,7 @@ using System;
 using System.Windows;
 
 using Arction.Wpf.Charting;
-using Arction.Wpf.Charting.Annotations;
 using Arction.Wpf.Charting.Axes;
-using Arction.Wpf.Charting.Colormaps;
 using Arction.Wpf.Charting.LineStyles;
 using Arction.Wpf.Charting.SeriesXY;
 using Arction.Wpf.Charting.Views.ViewXY;

@@ -1,0 +1,118 @@
+// Stand-in for the LightningChart WPF charting control, which is not served here. It is a plain
+// stand-in, not a renderer: it holds the values the program sets and reads, maps axis coordinates
+// linearly over the control's width, and draws nothing. The real library replaces this assembly.
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using Arction.Wpf.Charting.Titles;
+using Arction.Wpf.Charting.Views.ViewXY;
+
+namespace Arction.Wpf.Charting
+{
+    public class LightningChart : Control
+    {
+        public LightningChart()
+        {
+            ViewXY = new ViewXY(this);
+        }
+
+        /// <summary>
+        /// The stand-in needs no key; the call is accepted as the program makes it.
+        /// </summary>
+        public static void SetDeploymentKey(string key)
+        {
+        }
+
+        public ChartRenderOptions ChartRenderOptions { get; } = new ChartRenderOptions();
+
+        public Title Title { get; } = new Title();
+
+        public ViewXY ViewXY { get; }
+
+        /// <summary>
+        /// Nothing is drawn, so there is no redraw to hold back between BeginUpdate and EndUpdate.
+        /// </summary>
+        public void BeginUpdate()
+        {
+        }
+
+        public void EndUpdate()
+        {
+        }
+
+        /// <summary>
+        /// Puts the control's own rendering on the clipboard as an image.
+        /// </summary>
+        public void CopyToClipboard()
+        {
+            var bitmap = new RenderTargetBitmap(Math.Max(1, (int)ActualWidth), Math.Max(1, (int)ActualHeight), 96, 96, PixelFormats.Pbgra32);
+            bitmap.Render(this);
+            Clipboard.SetImage(bitmap);
+        }
+    }
+
+    public class ChartRenderOptions
+    {
+        public ChartUpdateTypes UpdateType { get; set; }
+    }
+
+    public enum ChartUpdateTypes
+    {
+        Always,
+        OnlyNewDataArrives
+    }
+
+    public enum PanDirection
+    {
+        Both,
+        Disabled
+    }
+
+    public enum UserInteractiveDeviceButtonAction
+    {
+        None,
+        Zoom,
+        ZoomReset
+    }
+
+    public enum LegendBoxLayout
+    {
+        Vertical,
+        ExtendedVertical
+    }
+
+    public enum LegendBoxPositionXY
+    {
+        TopRight,
+        LeftBottom
+    }
+
+    /// <summary>
+    /// One data point; a struct, so that points in an array are written in place.
+    /// </summary>
+    public struct SeriesPoint
+    {
+        public double X;
+        public double Y;
+    }
+}
+
+namespace Arction.Wpf.Charting.Titles
+{
+    public class Title
+    {
+        public string Text { get; set; } = "";
+        public bool Visible { get; set; } = true;
+    }
+}
+
+namespace Arction.Wpf.Charting.LineStyles
+{
+    public class LineStyle
+    {
+        public Color Color { get; set; }
+        public double Width { get; set; } = 1;
+    }
+}
