@@ -58,6 +58,7 @@ namespace ComponentAnalysisEditor
         public Window4()
         {
             InitializeComponent();
+            this.wiz4.ActiveWorkbook = Factory.GetWorkbook(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ResultTemplate.xlsx"));
 
             TextBox_update.IsEnabled = false;
             TextBox_update.Text = "Result " + DateTime.Now.ToString();
