@@ -60,32 +60,27 @@ namespace Arction.Wpf.Charting
 
     public enum ChartUpdateTypes
     {
-        Always,
         OnlyNewDataArrives
     }
 
     public enum PanDirection
     {
-        Both,
         Disabled
     }
 
     public enum UserInteractiveDeviceButtonAction
     {
-        None,
         Zoom,
         ZoomReset
     }
 
     public enum LegendBoxLayout
     {
-        Vertical,
         ExtendedVertical
     }
 
     public enum LegendBoxPositionXY
     {
-        TopRight,
         LeftBottom
     }
 

@@ -44,14 +44,11 @@ namespace SpreadsheetGear
 
     public enum DataBarBorderType
     {
-        None,
         Solid
     }
 
     public enum ConditionValueTypes
     {
-        LowestValue,
-        HighestValue,
         Number
     }
 
@@ -90,8 +87,8 @@ namespace SpreadsheetGear
 
         public IDatabar Databar => this;
         public IDataBarBorder BarBorder => this;
-        public IConditionValue MinPoint { get; } = new ConditionValue(ConditionValueTypes.LowestValue);
-        public IConditionValue MaxPoint { get; } = new ConditionValue(ConditionValueTypes.HighestValue);
+        public IConditionValue MinPoint { get; } = new ConditionValue();
+        public IConditionValue MaxPoint { get; } = new ConditionValue();
         public DataBarBorderType Type { get; set; }
         public IColorFormat Color => this;
         public ColorSchemeIndex ThemeColor { get; set; }
@@ -99,11 +96,6 @@ namespace SpreadsheetGear
 
     internal class ConditionValue : IConditionValue
     {
-        public ConditionValue(ConditionValueTypes type)
-        {
-            Type = type;
-        }
-
         internal ConditionValueTypes Type { get; private set; }
         internal object Value { get; private set; }
 
@@ -119,7 +111,6 @@ namespace SpreadsheetGear.Themes
 {
     public enum ColorSchemeIndex
     {
-        None,
         Accent1
     }
 }

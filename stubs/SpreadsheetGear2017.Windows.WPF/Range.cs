@@ -40,19 +40,16 @@ namespace SpreadsheetGear
 
     public enum SortOrientation
     {
-        Rows,
-        Columns
+        Rows
     }
 
     public enum SortOrder
     {
-        Ascending,
-        Descending
+        Ascending
     }
 
     public enum SortDataOption
     {
-        Normal,
         TextAsNumbers
     }
 
@@ -62,13 +59,9 @@ namespace SpreadsheetGear
         public SortKey(int key, SortOrder order, SortDataOption dataOption)
         {
             Key = key;
-            Order = order;
-            DataOption = dataOption;
         }
 
         public int Key { get; }
-        public SortOrder Order { get; }
-        public SortDataOption DataOption { get; }
     }
 
     internal class Range : IRange
@@ -167,15 +160,12 @@ namespace SpreadsheetGear
         }
 
         /// <summary>
-        /// Reorders the range's rows by the keys, keeping the order of equal rows. Empty key cells
-        /// go last; with TextAsNumbers, text that parses as a number compares as that number.
+        /// Reorders the range's rows in ascending order of the keys, keeping the order of equal
+        /// rows. Empty key cells go last, numbers come before text, and text that parses as a
+        /// number compares as that number.
         /// </summary>
         public void Sort(SortOrientation orientation, bool matchCase, params SortKey[] keys)
         {
-            if (orientation != SortOrientation.Rows)
-            {
-                throw new NotSupportedException("The stand-in sorts rows only.");
-            }
             var rows = new List<Dictionary<int, object>>();
             for (int row = row1; row <= row2; row++)
             {
@@ -192,7 +182,7 @@ namespace SpreadsheetGear
                 {
                     rows[a].TryGetValue(column1 + key.Key, out object x);
                     rows[b].TryGetValue(column1 + key.Key, out object y);
-                    int result = Compare(x, y, key, matchCase);
+                    int result = Compare(x, y, matchCase);
                     if (result != 0)
                     {
                         return result;
@@ -210,36 +200,31 @@ namespace SpreadsheetGear
             }
         }
 
-        private static int Compare(object x, object y, SortKey key, bool matchCase)
+        private static int Compare(object x, object y, bool matchCase)
         {
             if (x == null || y == null)
             {
                 return (x == null ? 1 : 0) - (y == null ? 1 : 0);
             }
-            bool xIsNumber = AsNumber(x, key.DataOption, out double xNumber);
-            bool yIsNumber = AsNumber(y, key.DataOption, out double yNumber);
-            int result;
+            bool xIsNumber = AsNumber(x, out double xNumber);
+            bool yIsNumber = AsNumber(y, out double yNumber);
             if (xIsNumber && yIsNumber)
             {
-                result = xNumber.CompareTo(yNumber);
+                return xNumber.CompareTo(yNumber);
             }
-            else if (xIsNumber || yIsNumber)
+            if (xIsNumber || yIsNumber)
             {
-                result = xIsNumber ? -1 : 1;
+                return xIsNumber ? -1 : 1;
             }
-            else
-            {
-                result = string.Compare(Convert.ToString(x, CultureInfo.CurrentCulture), Convert.ToString(y, CultureInfo.CurrentCulture), !matchCase, CultureInfo.CurrentCulture);
-            }
-            return key.Order == SortOrder.Descending ? -result : result;
+            return string.Compare(Convert.ToString(x, CultureInfo.CurrentCulture), Convert.ToString(y, CultureInfo.CurrentCulture), !matchCase, CultureInfo.CurrentCulture);
         }
 
-        private static bool AsNumber(object value, SortDataOption option, out double number)
+        private static bool AsNumber(object value, out double number)
         {
             number = 0;
             if (value is string text)
             {
-                return option == SortDataOption.TextAsNumbers && double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out number);
+                return double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out number);
             }
             if (value is bool)
             {

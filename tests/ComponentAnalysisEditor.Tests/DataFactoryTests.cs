@@ -5,8 +5,6 @@ using System.Linq;
 using NPOI.XSSF.UserModel;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace ComponentAnalysisEditor.Tests
 {
     /// <summary>
