@@ -1,6 +1,7 @@
 // Stand-in for the LightningChart WPF charting control, which is not served here. It is a plain
 // stand-in, not a renderer: it holds the values the program sets and reads, maps axis coordinates
-// linearly over the control's width, and draws nothing. The real library replaces this assembly.
+// linearly over the control's width, and draws only a plain white background, so that it is
+// hit-tested and raises its mouse events. The real library replaces this assembly.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -32,7 +33,7 @@ namespace Arction.Wpf.Charting
         public ViewXY ViewXY { get; }
 
         /// <summary>
-        /// Nothing is drawn, so there is no redraw to hold back between BeginUpdate and EndUpdate.
+        /// No chart is drawn, so there is no redraw to hold back between BeginUpdate and EndUpdate.
         /// </summary>
         public void BeginUpdate()
         {
@@ -40,6 +41,15 @@ namespace Arction.Wpf.Charting
 
         public void EndUpdate()
         {
+        }
+
+        /// <summary>
+        /// Fills the control with one plain background and draws nothing else; an element that
+        /// renders nothing is not hit-tested, and the program's chart jobs start from mouse events.
+        /// </summary>
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            drawingContext.DrawRectangle(Brushes.White, null, new Rect(RenderSize));
         }
 
         /// <summary>
