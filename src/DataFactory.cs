@@ -1,17 +1,18 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 
 namespace ComponentAnalysisEditor {
     /// <summary>
     /// Registry that picks a reader or writer by file extension, as returned by Path.GetExtension
-    /// including the dot, for example ".xlsx". Keys are compared case-sensitively, so ".XLSX" needs
-    /// its own registration.
+    /// including the dot, for example ".xlsx". Data keys are compared case-sensitively, so ".TXT"
+    /// needs its own registration; area keys ignore case, so ".XLSX" finds the ".xlsx" registration.
     /// </summary>
     public class DataFactory {
         private Dictionary<string, IDataReader> dataReaderMap = new Dictionary<string, IDataReader>();
         private Dictionary<string, IDataWriter> dataWriterMap = new Dictionary<string, IDataWriter>();
-        private Dictionary<string, IAreaReader> areaReaderMap = new Dictionary<string, IAreaReader>();
-        private Dictionary<string, IAreaWriter> areaWriterMap = new Dictionary<string, IAreaWriter>();
+        private Dictionary<string, IAreaReader> areaReaderMap = new Dictionary<string, IAreaReader>(StringComparer.OrdinalIgnoreCase);
+        private Dictionary<string, IAreaWriter> areaWriterMap = new Dictionary<string, IAreaWriter>(StringComparer.OrdinalIgnoreCase);
 
         private static DataFactory instance;
         /// <summary>
@@ -82,16 +83,15 @@ namespace ComponentAnalysisEditor {
             return false;
         }
         /// <summary>
-        /// Returns false in every case, including after a successful write, so the result cannot
-        /// tell success from failure.
+        /// Returns false when no writer matches the extension; otherwise returns the writer's own
+        /// result.
         /// </summary>
         public bool WriteArea(List<Sample> samples, string filePath) {
             var extension = Path.GetExtension(filePath);
             if (areaWriterMap.TryGetValue(extension, out var writer)) {
-                writer.WriteArea(samples, filePath);
-            } else {
-                return false;
+                return writer.WriteArea(samples, filePath);
             }
+
             return false;
         }
     }

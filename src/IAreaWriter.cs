@@ -2,9 +2,9 @@ using System.Collections.Generic;
 
 namespace ComponentAnalysisEditor {
     /// <summary>
-    /// Writes the integration table of the given samples to a file.
+    /// Writes the integration table of the given samples to a file; returns false on failure.
     /// </summary>
     public interface IAreaWriter {
-        void WriteArea(List<Sample> samples, string filePath);
+        bool WriteArea(List<Sample> samples, string filePath);
     }
 }

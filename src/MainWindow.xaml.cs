@@ -319,7 +319,10 @@ namespace ComponentAnalysisEditor
                 if (saveFileDialog.ShowDialog() == true)
                 {
                     String fileName = saveFileDialog.FileName;
-                    DataFactory.Instance.WriteArea(samples, fileName);
+                    if (!DataFactory.Instance.WriteArea(samples, fileName))
+                    {
+                        MessageBox.Show(Properties.Resources.SaveFailed, Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                    }
                 }
             }
  

@@ -12,10 +12,10 @@ namespace ComponentAnalysisEditor
     /// row 0, and the column positions must match those SimpleAreaReader reads.
     /// </summary>
     public class SimpleAreaWriter : IAreaWriter {
-        public void WriteArea(List<Sample> samples, string filePath) {
+        public bool WriteArea(List<Sample> samples, string filePath) {
             try {
                 IWorkbook workbook;
-                var extension = Path.GetExtension(filePath);
+                var extension = Path.GetExtension(filePath).ToLowerInvariant();
                 if (extension == ".xls") {
                     workbook = new HSSFWorkbook();
                 }
@@ -147,8 +147,9 @@ namespace ComponentAnalysisEditor
                 }
             }
             catch {
-                // ignored
+                return false;
             }
+            return true;
         }
     }
 }

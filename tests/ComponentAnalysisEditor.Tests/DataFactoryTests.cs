@@ -115,7 +115,7 @@ namespace ComponentAnalysisEditor.Tests
             var other = new Sample("other", new List<CompoundData>());
             var path = Path.Combine(folder, "areas.xlsx");
 
-            DataFactory.Instance.WriteArea(new List<Sample> { new Sample("run1", new List<CompoundData> { data }), other }, path);
+            Assert.True(DataFactory.Instance.WriteArea(new List<Sample> { new Sample("run1", new List<CompoundData> { data }), other }, path));
 
             using (var stream = File.OpenRead(path))
             {
@@ -142,6 +142,15 @@ namespace ComponentAnalysisEditor.Tests
                 Assert.Equal("IS", row.GetCell(17).StringCellValue);
                 Assert.Equal("other", workbook.GetSheetAt(1).GetRow(0).GetCell(0).StringCellValue);
             }
+        }
+
+        [Fact]
+        public void FailedExportIsReported()
+        {
+            var path = Path.Combine(folder, "gone", "areas.xlsx");
+
+            Assert.False(DataFactory.Instance.WriteArea(new List<Sample> { new Sample("run1", new List<CompoundData>()) }, path));
+            Assert.False(File.Exists(path));
         }
 
         [Theory]
