@@ -17,7 +17,7 @@ namespace ComponentAnalysisEditor {
     public class SimpleAreaReader : IAreaReader {
         public bool ReadArea(ref List<Sample> samples, string filePath) {
             IWorkbook workbook;
-            var extension = Path.GetExtension(filePath);
+            var extension = Path.GetExtension(filePath).ToLowerInvariant();
             try {
                 using (var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
                     if (extension == ".xls") {
@@ -34,9 +34,8 @@ namespace ComponentAnalysisEditor {
                         var sheet = workbook.GetSheetAt(i);
                         Sample existingSample = null;
                         foreach (var sample in samples) {
-                            // A sheet whose A1 is missing or not a string throws here, and the
-                            // whole read then fails.
-                            if (sample.Name == sheet.GetRow(0).GetCell(0).StringCellValue) {
+                            // A sheet whose A1 is missing or not a sample name is skipped.
+                            if (sample.Name == sheet.GetRow(0)?.GetCell(0)?.ToString()) {
                                 existingSample = sample;
                                 break;
                             }
@@ -115,9 +114,8 @@ namespace ComponentAnalysisEditor {
                             {
                                 try
                                 {
-                                    // Q1 is the text between "Q1=" and "Q3=". The same length plus
-                                    // one is then used for the Q3 text, so this assumes Q3 is at
-                                    // most one character longer than Q1.
+                                    // Q1 is the text between "Q1=" and "Q3=", and Q3 the text
+                                    // after "Q3=" up to the next space.
                                     IDlen = peakID.IndexOf("Q3=") - peakID.IndexOf("Q1=") - 3;
                                     compoundData.Q1 = peakID.Substring(peakID.IndexOf("Q1=") + 3, IDlen);
                                     if (peakID.IndexOf("CE=") > 0)
@@ -130,7 +128,7 @@ namespace ComponentAnalysisEditor {
                                     }
                                     // Strips everything except digits and dots before parsing. Any
                                     // parse or range error clears all three Q values.
-                                    val = float.Parse(Regex.Replace(peakID.Substring(peakID.IndexOf("Q3=") + 3, IDlen + 1), @"[^0-9.]", ""));
+                                    val = float.Parse(Regex.Replace(peakID.Substring(peakID.IndexOf("Q3=") + 3).Split(' ')[0], @"[^0-9.]", ""));
                                     compoundData.Q3 = val.ToString();
 
                                 }
@@ -160,9 +158,7 @@ namespace ComponentAnalysisEditor {
                                 }
                                 else
                                 {
-                                    // NumericCellValue on a string cell throws in NPOI, so a
-                                    // non-"#" text value aborts the whole read.
-                                    compoundData.Alignment = alignment.NumericCellValue;
+                                    compoundData.Alignment = double.Parse(alignment.StringCellValue);
 
                                 }
                             }
@@ -181,7 +177,7 @@ namespace ComponentAnalysisEditor {
                                 }
                                 else
                                 {
-                                    compoundData.TimeFrom = x1.NumericCellValue;
+                                    compoundData.TimeFrom = double.Parse(x1.StringCellValue);
 
                                 }
                             }
@@ -198,7 +194,7 @@ namespace ComponentAnalysisEditor {
                                 }
                                 else
                                 {
-                                    compoundData.TimeTo = x2.NumericCellValue;
+                                    compoundData.TimeTo = double.Parse(x2.StringCellValue);
 
                                 }
                             }
