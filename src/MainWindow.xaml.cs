@@ -583,7 +583,10 @@ namespace ComponentAnalysisEditor
                 {
                     if (!cursorSingle0.Visible)
                     {
-                        chartSingle.ViewXY.LineSeriesCursors.Add(cursorSingle0);
+                        if (!chartSingle.ViewXY.LineSeriesCursors.Contains(cursorSingle0))
+                        {
+                            chartSingle.ViewXY.LineSeriesCursors.Add(cursorSingle0);
+                        }
                         cursorSingle0.Visible = true;
 
                     }

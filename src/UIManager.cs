@@ -244,9 +244,9 @@ namespace ComponentAnalysisEditor
             // BeginUpdate and EndUpdate batch the series changes into one redraw.
             ChartSingle.BeginUpdate();
             var a = 0;
+            ChartSingle.ViewXY.PointLineSeries.Clear();
             if (CurrentSelectedCompounds != null)
             {
-                ChartSingle.ViewXY.PointLineSeries.Clear();
                 var count = CurrentSelectedCompounds.Count;
                 var cou = DataManager.Instance.Samples;
                 #region series
@@ -305,8 +305,9 @@ namespace ComponentAnalysisEditor
 
                         }
                         // The legend shows only when the count does not exceed the number typed in
-                        // the legend box; a non-numeric entry throws here.
-                        if (int.Parse(legend.Text) < count)
+                        // the legend box; a non-numeric entry counts as 0, like an empty one.
+                        int.TryParse(legend.Text, out var legendMax);
+                        if (legendMax < count)
                         {
                             Instance.ChartSingle.ViewXY.LegendBoxes[0].Visible = false;
                         }

@@ -164,8 +164,15 @@ namespace ComponentAnalysisEditor
                         UIManager.Instance.CurrentSelectedCompounds = list;
                     }
 
-                     // If every lookup failed the list is empty and this throws.
-                     UIManager.Instance.CurrentDisplayedCompound = list[0];
+                     // If every lookup failed the list is empty and nothing is charted.
+                     if (list.Count > 0)
+                     {
+                         UIManager.Instance.CurrentDisplayedCompound = list[0];
+                     }
+                     else
+                     {
+                         UIManager.Instance.CurrentSelectedCompounds = null;
+                     }
 
                 }
                 else
