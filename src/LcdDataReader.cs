@@ -99,7 +99,7 @@ namespace ComponentAnalysisEditor
             }
             // Unnamed or result-less events get the previous name plus "nn_qual". If there is no
             // previous name, the label is just "nn_qual".
-            if (name == "") 
+            if (name.Trim() == "") 
             {
                 name = name_b + "nn_qual";
             }

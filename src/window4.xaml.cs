@@ -251,7 +251,7 @@ namespace ComponentAnalysisEditor
             System.Windows.Forms.SaveFileDialog dialog = new System.Windows.Forms.SaveFileDialog();
             dialog.FileName = "新しいファイル.xlsx";
             dialog.InitialDirectory = Environment.CurrentDirectory;
-            dialog.Filter = "HTMLファイル(*.xlsx;*.htm)|*.html;*.htm|すべてのファイル(*.*)|*.*";
+            dialog.Filter = "Excelファイル(*.xlsx)|*.xlsx|すべてのファイル(*.*)|*.*";
             dialog.FilterIndex = 2;
             dialog.Title = "保存先のファイルを選択してください";
             dialog.RestoreDirectory = true;
@@ -667,7 +667,7 @@ namespace ComponentAnalysisEditor
                     IRange conc = oCells_cali.Cells[1, 6, 1, 3 + nCol];
                     IRange conc2 = oCells_cali.Cells[nRow2 + 1, 6, nRow2 + 1, 3 + nCol];
 
-                    oCells_cali[nRow2 + 1, nCol + 6].Value = "=INDEX(LINEST(" + conc + "," + conc2 + "), 0)";
+                    oCells_cali[nRow2 + 1, nCol + 6].Value = "=INDEX(LINEST(" + conc + "," + conc2 + ",false), 1)";
                     oCells_cali[nRow2 + 1, nCol + 7].Value = "=INDEX(LINEST(" + conc + "," + conc2 + "), 1)";
                     oCells_cali[nRow2 + 1, nCol + 8].Value = "=INDEX(LINEST(" + conc + "," + conc2 + "), 2)";
                     oCells_cali[nRow2 + 1, nCol + 9].Value = "=INDEX(LINEST(" + conc + "," + conc2 + ",true,true), 3,1)";
@@ -688,7 +688,7 @@ namespace ComponentAnalysisEditor
                             }
                         }
 
-                        if (oCells_summary[nRow2, 0].Text == cmpNameIstdSearch[i] || oCells_summary[nRow2, 1].Text == cmpComment[i])
+                        if (oCells_summary[nRow2, 0].Text.Trim() == cmpNameIstdSearch[i] && oCells_summary[nRow2, 1].Text.Trim() == cmpComment[i])
                         {
                             if (stISTD[i] != "")
                             {
