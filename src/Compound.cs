@@ -18,9 +18,9 @@ namespace ComponentAnalysisEditor
 
     public class CompoundData
     {
-        public CompoundData(Compound conpound)
+        public CompoundData(Compound compound)
         {
-            this.Compound = conpound;
+            this.Compound = compound;
             TimeFrom = 0;
             TimeTo = 0;
             Integral = 0;

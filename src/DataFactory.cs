@@ -31,32 +31,32 @@ namespace ComponentAnalysisEditor {
         /// The first registration for an extension wins; a later one for the same key is refused
         /// and returns false instead of replacing it.
         /// </summary>
-        public bool RegisterDataReader(string extenstion, IDataReader reader) {
-            if (dataReaderMap.ContainsKey(extenstion)) {
+        public bool RegisterDataReader(string extension, IDataReader reader) {
+            if (dataReaderMap.ContainsKey(extension)) {
                 return false;
             }
-            dataReaderMap.Add(extenstion, reader);
+            dataReaderMap.Add(extension, reader);
             return true;
         }
-        public bool RegisterDataWriter(string extenstion, IDataWriter writer) {
-            if (dataWriterMap.ContainsKey(extenstion)) {
+        public bool RegisterDataWriter(string extension, IDataWriter writer) {
+            if (dataWriterMap.ContainsKey(extension)) {
                 return false;
             }
-            dataWriterMap.Add(extenstion, writer);
+            dataWriterMap.Add(extension, writer);
             return true;
         }
-        public bool RegisterAreaReader(string extenstion, IAreaReader reader) {
-            if (areaReaderMap.ContainsKey(extenstion)) {
+        public bool RegisterAreaReader(string extension, IAreaReader reader) {
+            if (areaReaderMap.ContainsKey(extension)) {
                 return false;
             }
-            areaReaderMap.Add(extenstion, reader);
+            areaReaderMap.Add(extension, reader);
             return true;
         }
-        public bool RegisterAreaWriter(string extenstion, IAreaWriter writer) {
-            if (areaWriterMap.ContainsKey(extenstion)) {
+        public bool RegisterAreaWriter(string extension, IAreaWriter writer) {
+            if (areaWriterMap.ContainsKey(extension)) {
                 return false;
             }
-            areaWriterMap.Add(extenstion, writer);
+            areaWriterMap.Add(extension, writer);
             return true;
         }
         /// <summary>
@@ -75,8 +75,8 @@ namespace ComponentAnalysisEditor {
         /// result.
         /// </summary>
         public bool ReadArea(ref List<Sample> samples, string filePath) {
-            var extention = Path.GetExtension(filePath);
-            if (areaReaderMap.TryGetValue(extention, out var reader)) {
+            var extension = Path.GetExtension(filePath);
+            if (areaReaderMap.TryGetValue(extension, out var reader)) {
                 return reader.ReadArea(ref samples, filePath);
             }
 

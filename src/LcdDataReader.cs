@@ -57,10 +57,10 @@ namespace ComponentAnalysisEditor
                     transition.Channel = eventInfo.Channel;
                     MassCompoundResults result;
                     dataObject.Quantitative.MS.GetCompoundTableAndResult(out result, eventInfo);
-                    MassChromatogramObject chromatgramObject;
-                    if (dataObject.MS.Chromatogram.GetChromatogrambyEvent(out chromatgramObject, transition, true, false) == IoModuleResult.Success)
+                    MassChromatogramObject chromatogramObject;
+                    if (dataObject.MS.Chromatogram.GetChromatogrambyEvent(out chromatogramObject, transition, true, false) == IoModuleResult.Success)
                     {
-                        var data = ReadConpoundData(chromatgramObject, eventInfo, result, uniqueId);
+                        var data = ReadCompoundData(chromatogramObject, eventInfo, result, uniqueId);
                         if (data != null)
                         {
                             dataList.Add(data);
@@ -80,7 +80,7 @@ namespace ComponentAnalysisEditor
             return sample;
         }
 
-        private CompoundData ReadConpoundData(
+        private CompoundData ReadCompoundData(
             MassChromatogramObject massChrom, 
             MassEventInfo eventInfo,
             MassCompoundResults massResult,

@@ -954,7 +954,7 @@ namespace ComponentAnalysisEditor
             }
         }
 
-        public void CompoudView_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        public void CompoundView_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             // Colour and alignment keys are ignored without a licence.
             if(lisencefile==false)
@@ -1222,7 +1222,7 @@ namespace ComponentAnalysisEditor
         }
 
         /// <summary>
-        /// Same alignment rule as the A key in CompoudView_KeyDown; keep both in step.
+        /// Same alignment rule as the A key in CompoundView_KeyDown; keep both in step.
         /// </summary>
         private void Button_Click_Alignment(object sender, RoutedEventArgs e)
         {
@@ -1253,7 +1253,7 @@ namespace ComponentAnalysisEditor
         }
 
         /// <summary>
-        /// Same undo rule as the Z key in CompoudView_KeyDown; keep both in step.
+        /// Same undo rule as the Z key in CompoundView_KeyDown; keep both in step.
         /// </summary>
         private void Button_Click_Cancel(object sender, RoutedEventArgs e)
         {

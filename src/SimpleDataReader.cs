@@ -31,7 +31,7 @@ namespace ComponentAnalysisEditor {
 
                     // read CompoundData
                     for (;;) {
-                        CompoundData data = ReadConpoundData(reader);
+                        CompoundData data = ReadCompoundData(reader);
                         if (data == null) {
                             break;
                         }
@@ -75,7 +75,7 @@ namespace ComponentAnalysisEditor {
             return data;
         }
 
-        private CompoundData ReadConpoundData(TextReader reader) {
+        private CompoundData ReadCompoundData(TextReader reader) {
             string id = "";
             // Stays 0 when a block has no "index" line.
             int index = 0;

@@ -290,7 +290,7 @@ namespace ComponentAnalysisEditor
                 IWorksheet workSheet_RT = workbook.Worksheets["RT"];
                 IRange rangeRT = workSheet_RT.Cells;
                 IWorksheet workSheet_Height = workbook.Worksheets["height"];
-                IRange rangeHeidht = workSheet_Height.Cells;
+                IRange rangeHeight = workSheet_Height.Cells;
                 IWorksheet workSheet_Peak_Width = workbook.Worksheets["Peak_Width"];
                 IRange range_Peak_Width = workSheet_Peak_Width.Cells;
 

@@ -42,7 +42,7 @@ namespace ComponentAnalysisEditor
             this.Data.Add(sample);
         }
 
-        public void RemoveSmapleFromList(int index)
+        public void RemoveSampleFromList(int index)
         {
             this.Data.RemoveAt(index);
         }
