@@ -53,8 +53,8 @@ namespace ComponentAnalysisEditor {
                             if (compoundData == null) {
                                 continue;
                             }
-                            var x1 = row.GetCell(1);    //startTimeCell
-                            var x2 = row.GetCell(2);    //endTimeCell                           
+                            var startTimeCell = row.GetCell(1);
+                            var endTimeCell = row.GetCell(2);
                             var x4 = row.GetCell(3);    //rtCell
                             var idCell = row.GetCell(9);     //idCell
                             var idComment = row.GetCell(10); //Comment
@@ -64,7 +64,7 @@ namespace ComponentAnalysisEditor {
                             var x12 = row.GetCell(12);
                             var x13 = row.GetCell(13);
                             var x14 = row.GetCell(14);
-                            var ISTD = row.GetCell(17);
+                            var istdCell = row.GetCell(17);
 
 
                             var alignment = row.GetCell(15); //alignment
@@ -168,44 +168,44 @@ namespace ComponentAnalysisEditor {
                             }
 
                             // A "#" text value such as an Excel error string is treated as 0.
-                            if (x1.CellType == CellType.String)
+                            if (startTimeCell.CellType == CellType.String)
                             {
-                                if (x1.StringCellValue.Contains("#"))
+                                if (startTimeCell.StringCellValue.Contains("#"))
                                 {
                                     compoundData.TimeFrom = 0;
 
                                 }
                                 else
                                 {
-                                    compoundData.TimeFrom = double.Parse(x1.StringCellValue);
+                                    compoundData.TimeFrom = double.Parse(startTimeCell.StringCellValue);
 
                                 }
                             }
-                            else if (x1.CellType == CellType.Numeric)
+                            else if (startTimeCell.CellType == CellType.Numeric)
                             {
-                                compoundData.TimeFrom = x1.NumericCellValue;
+                                compoundData.TimeFrom = startTimeCell.NumericCellValue;
                             }
-                            if (x2.CellType == CellType.String)
+                            if (endTimeCell.CellType == CellType.String)
                             {
-                                if (x2.StringCellValue.Contains("#"))
+                                if (endTimeCell.StringCellValue.Contains("#"))
                                 {
                                     compoundData.TimeTo = 0;
 
                                 }
                                 else
                                 {
-                                    compoundData.TimeTo = double.Parse(x2.StringCellValue);
+                                    compoundData.TimeTo = double.Parse(endTimeCell.StringCellValue);
 
                                 }
                             }
-                            else if (x2.CellType == CellType.Numeric)
+                            else if (endTimeCell.CellType == CellType.Numeric)
                             {
-                                compoundData.TimeTo = x2.NumericCellValue;
+                                compoundData.TimeTo = endTimeCell.NumericCellValue;
                             }
 
-                            if (ISTD != null)
+                            if (istdCell != null)
                             {
-                                compoundData.ISTD = ISTD.StringCellValue;
+                                compoundData.ISTD = istdCell.StringCellValue;
                             }
 
 

@@ -41,21 +41,21 @@ namespace ComponentAnalysisEditor
                     var heightCell = header.CreateCell(4);
                     var commentCell = header.CreateCell(10);
 
-                    var x2 = header.CreateCell(6);
-                    var x3 = header.CreateCell(7);
-                    var x4 = header.CreateCell(8);
+                    var peakStartCell = header.CreateCell(6);
+                    var peakEndCell = header.CreateCell(7);
+                    var peakWidthCell = header.CreateCell(8);
 
-                    var x6 = header.CreateCell(12);
-                    var x7 = header.CreateCell(13);
-                    var x8 = header.CreateCell(14);
-                    var x9 = header.CreateCell(15);
+                    var q1Cell = header.CreateCell(12);
+                    var q2Cell = header.CreateCell(13);
+                    var q3Cell = header.CreateCell(14);
+                    var alignmentCell = header.CreateCell(15);
 
-                    var x7b = header.CreateCell(11);
+                    var chromatoColorCell = header.CreateCell(11);
 
-                    var x5 = header.CreateCell(16);
+                    var judgementCell = header.CreateCell(16);
 
-                    var x10 = header.CreateCell(17);
-                    var x14 = header.CreateCell(18);
+                    var istdCell = header.CreateCell(17);
+                    var comment2Cell = header.CreateCell(18);
 
                     sampleNameCell.SetCellValue(sample.Name);
                     startTimeCell.SetCellValue("Start");
@@ -66,23 +66,23 @@ namespace ComponentAnalysisEditor
                     rtCell.SetCellValue("RT");
                     heightCell.SetCellValue("Height");
                     commentCell.SetCellValue("Comment");
-                    x14.SetCellValue("Comment2");
+                    comment2Cell.SetCellValue("Comment2");
 
-                    x7b.SetCellValue("Chromato_color");
+                    chromatoColorCell.SetCellValue("Chromato_color");
 
-                    x2.SetCellValue("Peak_start");
-                    x3.SetCellValue("Peak_end");
-                    x4.SetCellValue("Peak_width");
+                    peakStartCell.SetCellValue("Peak_start");
+                    peakEndCell.SetCellValue("Peak_end");
+                    peakWidthCell.SetCellValue("Peak_width");
 
-                    x6.SetCellValue("Q1");
-                    x7.SetCellValue("Q2");
-                    x8.SetCellValue("Q3");
-                    x9.SetCellValue("Alignment");
+                    q1Cell.SetCellValue("Q1");
+                    q2Cell.SetCellValue("Q2");
+                    q3Cell.SetCellValue("Q3");
+                    alignmentCell.SetCellValue("Alignment");
 
                     // The header text "Jadgement" is kept exactly as it stands; the reader locates
                     // columns by index, not by header.
-                    x5.SetCellValue("Jadgement");
-                    x10.SetCellValue("ISTD");
+                    judgementCell.SetCellValue("Jadgement");
+                    istdCell.SetCellValue("ISTD");
 
                     count += 1;
                     for (int k = 0; k < sample.Data.Count; k++) {
@@ -97,21 +97,21 @@ namespace ComponentAnalysisEditor
                         rtCell = row.CreateCell(3);
                         heightCell = row.CreateCell(4);
                         commentCell = row.CreateCell(10);
-                        x7b = row.CreateCell(11);
+                        chromatoColorCell = row.CreateCell(11);
 
-                        x2 = row.CreateCell(6);
-                        x3 = row.CreateCell(7);
-                        x4 = row.CreateCell(8);
-                        x9 = row.CreateCell(15);
+                        peakStartCell = row.CreateCell(6);
+                        peakEndCell = row.CreateCell(7);
+                        peakWidthCell = row.CreateCell(8);
+                        alignmentCell = row.CreateCell(15);
 
-                        x6 = row.CreateCell(12);
-                        x7 = row.CreateCell(13);
-                        x8 = row.CreateCell(14);
+                        q1Cell = row.CreateCell(12);
+                        q2Cell = row.CreateCell(13);
+                        q3Cell = row.CreateCell(14);
 
-                        x5 = row.CreateCell(16);
+                        judgementCell = row.CreateCell(16);
 
-                        x10 = row.CreateCell(17);
-                        x14 = row.CreateCell(18);
+                        istdCell = row.CreateCell(17);
+                        comment2Cell = row.CreateCell(18);
 
                         // Column 0 holds the compound id, which the reader uses as the lookup key.
                         sampleNameCell.SetCellValue(sample.Data[k].Compound.Id);
@@ -122,23 +122,23 @@ namespace ComponentAnalysisEditor
                         rtCell.SetCellValue(sample.Data[k].RT);
                         heightCell.SetCellValue(sample.Data[k].Maxvalue);
                         commentCell.SetCellValue(sample.Data[k].Comment);
-                        x14.SetCellValue(sample.Data[k].Comment2);
+                        comment2Cell.SetCellValue(sample.Data[k].Comment2);
 
 
-                        x7b.SetCellValue(sample.Data[k].Chromato_color);
+                        chromatoColorCell.SetCellValue(sample.Data[k].Chromato_color);
 
 
-                        x2.SetCellValue(sample.Data[k].RT_From);
-                        x3.SetCellValue(sample.Data[k].RT_To);
-                        x4.SetCellValue(sample.Data[k].Peak_Width);
+                        peakStartCell.SetCellValue(sample.Data[k].RT_From);
+                        peakEndCell.SetCellValue(sample.Data[k].RT_To);
+                        peakWidthCell.SetCellValue(sample.Data[k].Peak_Width);
 
-                        x6.SetCellValue(sample.Data[k].Q1);
-                        x7.SetCellValue(sample.Data[k].Q2);
-                        x8.SetCellValue(sample.Data[k].Q3);
-                        x9.SetCellValue(sample.Data[k].Alignment);
+                        q1Cell.SetCellValue(sample.Data[k].Q1);
+                        q2Cell.SetCellValue(sample.Data[k].Q2);
+                        q3Cell.SetCellValue(sample.Data[k].Q3);
+                        alignmentCell.SetCellValue(sample.Data[k].Alignment);
 
-                        x5.SetCellValue(sample.Data[k].Ja);
-                        x10.SetCellValue(sample.Data[k].ISTD);
+                        judgementCell.SetCellValue(sample.Data[k].Ja);
+                        istdCell.SetCellValue(sample.Data[k].ISTD);
                     }
                 }
                 // FileMode.Create overwrites any existing file.
