@@ -397,7 +397,7 @@ namespace ComponentAnalysisEditor
             UIManager.Instance.YTextBox = this.textBoxYValue;
             UIManager.Instance.IntegralTextBox = this.textBoxIntegral;
             UIManager.Instance.TextBox1 = this.TextBox1;
-            UIManager.Instance.decimal123 = this.decimal123;
+            UIManager.Instance.decimalPlaces = this.decimalPlaces;
             UIManager.Instance.threshold = this.threshold;
             UIManager.Instance.legend = this.legend;
 
@@ -1079,14 +1079,14 @@ namespace ComponentAnalysisEditor
             UIManager.Instance.UpdateCompoundListParam();
         }
 
-        private void textBoxPrice_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        private void textBoxDigits_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             // Each input event must be a digit, which rules out signs and decimal points in these
             // boxes.
             e.Handled = !new Regex("[0-9]").IsMatch(e.Text);
         }
 
-        private void textBoxPrice_PreviewExecuted(object sender, ExecutedRoutedEventArgs e)
+        private void textBoxDigits_PreviewExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             // Paste is blocked because it would bypass the per-keystroke digit filter.
             if (e.Command == ApplicationCommands.Paste)

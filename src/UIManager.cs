@@ -124,7 +124,7 @@ namespace ComponentAnalysisEditor
             set;
         }
 
-        public TextBox decimal123
+        public TextBox decimalPlaces
         {
             get;
             set;

@@ -58,19 +58,19 @@ namespace ComponentAnalysisEditor
         public Window4()
         {
             InitializeComponent();
-            this.wiz4.ActiveWorkbook = Factory.GetWorkbook(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ResultTemplate.xlsx"));
+            this.workbookView.ActiveWorkbook = Factory.GetWorkbook(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ResultTemplate.xlsx"));
 
             TextBox_update.IsEnabled = false;
             TextBox_update.Text = "Result " + DateTime.Now.ToString();
 
-            IWorkbook workbook = this.wiz4.ActiveWorkbook;
+            IWorkbook workbook = this.workbookView.ActiveWorkbook;
             // Sample columns follow name order, so the column layout depends only on the sample
             // names and not on load order.
             var samples = from a in DataManager.Instance.Samples orderby a.Name select a;
 
             // The workbook view must be locked while code touches the workbook, and the lock is
             // released in the finally block even if filling fails.
-            this.wiz4.GetLock();
+            this.workbookView.GetLock();
             try
             {
                 IWorksheet workSheet_area = workbook.Worksheets["Area"];
@@ -238,13 +238,13 @@ namespace ComponentAnalysisEditor
             }
             finally
             {
-                this.wiz4.ReleaseLock();
+                this.workbookView.ReleaseLock();
             }
         }
 
         private void Button_save_Click(object sender, RoutedEventArgs e)
         {
-            IWorkbook workbook = this.wiz4.ActiveWorkbook;
+            IWorkbook workbook = this.workbookView.ActiveWorkbook;
 
             // The save dialog always writes OpenXML (xlsx) content, whatever extension or filter
             // is chosen.
@@ -261,14 +261,14 @@ namespace ComponentAnalysisEditor
             {
                 TextBox_update.Text = "Save file " + dialog.FileName.ToString();
 
-                this.wiz4.GetLock();
+                this.workbookView.GetLock();
                 try
                 {
                     workbook.SaveAs(dialog.FileName, FileFormat.OpenXMLWorkbook);
                 }
                 finally
                 {
-                    this.wiz4.ReleaseLock();
+                    this.workbookView.ReleaseLock();
                 }
             }
         }
@@ -280,8 +280,8 @@ namespace ComponentAnalysisEditor
         private void Button_sort_Click(object sender, RoutedEventArgs e)
         {
 
-            IWorkbook workbook = this.wiz4.ActiveWorkbook;
-            this.wiz4.GetLock();
+            IWorkbook workbook = this.workbookView.ActiveWorkbook;
+            this.workbookView.GetLock();
             try
             {
 
@@ -315,7 +315,7 @@ namespace ComponentAnalysisEditor
 
             finally
             {
-                this.wiz4.ReleaseLock();
+                this.workbookView.ReleaseLock();
             }
         }
 
@@ -342,10 +342,10 @@ namespace ComponentAnalysisEditor
                 return;
             }
 
-            this.wiz4.GetLock();
+            this.workbookView.GetLock();
             try
             {
-                IWorkbook oWorkbook = this.wiz4.ActiveWorkbook;
+                IWorkbook oWorkbook = this.workbookView.ActiveWorkbook;
 
                 List<Sample> samples = DataManager.Instance.Samples;
                 IRange oCells_area = oWorkbook.Worksheets["Area"].Cells;
@@ -768,7 +768,7 @@ namespace ComponentAnalysisEditor
             }
             finally
             {
-                this.wiz4.ReleaseLock();
+                this.workbookView.ReleaseLock();
             }
         }
 
@@ -780,7 +780,7 @@ namespace ComponentAnalysisEditor
         {
 
             string s1 = TextBox_update2.Text;
-            string s2 = TextBox_update_welrilin.Text;
+            string s2 = TextBox_update4.Text;
 
             double MinVal = 0;
             double MaxVal = 0;
@@ -806,7 +806,7 @@ namespace ComponentAnalysisEditor
                 return;
             }
 
-            this.wiz4.GetLock();
+            this.workbookView.GetLock();
 
             try
             {
@@ -815,7 +815,7 @@ namespace ComponentAnalysisEditor
                 IDataBarBorder oDataBarBorder;
                 IDatabar oDatabar;
 
-                oFormats = this.wiz4.ActiveWorksheet.Cells.FormatConditions;
+                oFormats = this.workbookView.ActiveWorksheet.Cells.FormatConditions;
                 // Old formats are removed first, so pressing the button again does not stack data
                 // bars.
                 oFormats.Delete();
@@ -832,7 +832,7 @@ namespace ComponentAnalysisEditor
             }
             finally
             {
-                this.wiz4.ReleaseLock();
+                this.workbookView.ReleaseLock();
             }
 
         }

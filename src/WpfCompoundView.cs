@@ -88,7 +88,7 @@ namespace ComponentAnalysisEditor
         public void UpdateCompoundListParam(System.Collections.Generic.List<CompoundData> data)
         {
             var value = 0;
-            int.TryParse(UIManager.Instance.decimal123.Text, out value);
+            int.TryParse(UIManager.Instance.decimalPlaces.Text, out value);
             if (value > 9)
             {
                 value = 9;
