@@ -31,7 +31,7 @@ namespace ComponentAnalysisEditor
             Peak_Width = 0;
             Baseline = 0;
             Alignment = 0;
-            Alignmentt = 0;
+            AlignmentUndo = 0;
             Comment = "";
             Comment2 = "";
 
@@ -70,7 +70,7 @@ namespace ComponentAnalysisEditor
         public string Q3 { get; set; }
         public string Chromato_color { get; set; }
         public double Alignment { get; set; }
-        public double Alignmentt { get; set; }
+        public double AlignmentUndo { get; set; }
         public int Smoothing { get; set; }
 
         public int Chromato_line { get; set; }

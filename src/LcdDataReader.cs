@@ -19,7 +19,7 @@ namespace ComponentAnalysisEditor
         /// labelled from it, so the result depends on event order and on earlier files read by the
         /// same instance.
         /// </summary>
-        public String name_b = "";
+        public String previousName = "";
         public Sample ReadSample(string filePath)
         {
             string sampleName = Path.GetFileNameWithoutExtension(filePath);
@@ -93,7 +93,7 @@ namespace ComponentAnalysisEditor
                 name = massResult.Name + " ";
                 if (massResult.Name != "") 
                 {
-                    name_b = name;
+                    previousName = name;
                 }
 
             }
@@ -101,7 +101,7 @@ namespace ComponentAnalysisEditor
             // previous name, the label is just "nn_qual".
             if (name.Trim() == "") 
             {
-                name = name_b + "nn_qual";
+                name = previousName + "nn_qual";
             }
             int id = compId - 1;
             SeriesPoint[] seriesPoints = null;

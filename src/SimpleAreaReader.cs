@@ -216,10 +216,10 @@ namespace ComponentAnalysisEditor {
                             double timeTo = compoundData.TimeTo - compoundData.Alignment;
                             // Parsed with the current culture from the UI text box; bad text
                             // throws and fails the whole read.
-                            double pixelThres = Double.Parse(UIManager.Instance.threshold.Text);
+                            double threshold = Double.Parse(UIManager.Instance.threshold.Text);
                             // Calculate Height, RT, Integral, Peakstart, Peakend, Peakwidth
                             var results = new double[8];
-                            compoundData.CalculateAll(timeFrom, timeTo, pixelThres, results);
+                            compoundData.CalculateAll(timeFrom, timeTo, threshold, results);
                             // results holds RT at index 0, height at 1, area at 2, peak start at
                             // 3, peak end at 5, and width at 7.
                             compoundData.RT_From = results[3] + compoundData.Alignment;

@@ -331,17 +331,17 @@ namespace ComponentAnalysisEditor
                         s7.LineStyle.Width = compound.Chromato_line;
 
 
-                        // Points are shifted in place. Alignmentt holds minus the shift applied
-                        // last time, so adding Alignment + Alignmentt moves the trace by the
+                        // Points are shifted in place. AlignmentUndo holds minus the shift applied
+                        // last time, so adding Alignment + AlignmentUndo moves the trace by the
                         // change alone. Example: Alignment 0.2 then 0.5 moves by 0.2, then by 0.5
                         // - 0.2 = 0.3.
                         Parallel.For(0, compound.SeriesPoints.Length, i =>
                         {
-                            compound.SeriesPoints[i].X += compound.Alignment + compound.Alignmentt;
+                            compound.SeriesPoints[i].X += compound.Alignment + compound.AlignmentUndo;
                         });
                         // Stores the undo for the next redraw; skipping this would add the full
                         // shift again on every redraw.
-                        compound.Alignmentt = -(compound.Alignment);
+                        compound.AlignmentUndo = -(compound.Alignment);
 
                         switch (compound.Chromato_color)
                         {

@@ -63,9 +63,9 @@ namespace ComponentAnalysisEditor
             ListView.Drop += DragDrop;
 
             //Context Menu
-            var MenuItem = new MenuItem() { Header = ComponentAnalysisEditor.Properties.Resources.Delete };
-            MenuItem.Click += ToolStripMenuItemDelete_Click;
-            this.contextMenu.Items.Add(MenuItem);
+            var menuItem = new MenuItem() { Header = ComponentAnalysisEditor.Properties.Resources.Delete };
+            menuItem.Click += ToolStripMenuItemDelete_Click;
+            this.contextMenu.Items.Add(menuItem);
             ListView.ContextMenu = this.contextMenu;
         }
 
