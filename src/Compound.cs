@@ -126,7 +126,7 @@ namespace ComponentAnalysisEditor
                         // Keeps moving the start to each positive point until the signal first
                         // rises above baseline, so the start is the last positive point before
                         // that rise.
-                        if (status==false && SeriesPoints[i].Y > System.Convert.ToInt32("0"))//最初にベースラインに到達した時刻を積分開始時刻とする
+                        if (status==false && SeriesPoints[i].Y > 0)//最初にベースラインに到達した時刻を積分開始時刻とする
                         {
                             ans[3] = SeriesPoints[i].X;
                             ans[4] = SeriesPoints[i].Y;

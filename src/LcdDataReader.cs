@@ -104,8 +104,7 @@ namespace ComponentAnalysisEditor
                 name = previousName + "nn_qual";
             }
             int id = compId - 1;
-            SeriesPoint[] seriesPoints = null;
-            seriesPoints = new SeriesPoint[massChrom.RetTimeList.Length];
+            SeriesPoint[] seriesPoints = new SeriesPoint[massChrom.RetTimeList.Length];
             // The part after "##" is the event description. SimpleAreaReader cuts at "##" and
             // parses "Q1=", "Q3=" and "CE=" from this text.
             name = name + "##" + GenerateID(eventInfo);

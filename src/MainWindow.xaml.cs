@@ -644,7 +644,7 @@ namespace ComponentAnalysisEditor
                                 // box itself only accepts typed digits.
                                 if (this.threshold == null || this.threshold.Text == "")
                                 {
-                                    threshold.Text = "0".ToString();
+                                    threshold.Text = "0";
                                 }
                                 // First pass over the user range. Array slots read back: 0 RT, 1
                                 // peak maximum, 2 integral, 3 and 5 the peak start and end, 7 peak
@@ -736,7 +736,7 @@ namespace ComponentAnalysisEditor
                                 double[] array = new double[8];
                                 if (this.threshold == null || this.threshold.Text == "")
                                 {
-                                    threshold.Text = "0".ToString();
+                                    threshold.Text = "0";
                                 }
                                 d.CalculateAll(d.TimeFrom, d.TimeTo,double.Parse(threshold.Text),array);
 

@@ -55,15 +55,10 @@ namespace ComponentAnalysisEditor {
                             }
                             var startTimeCell = row.GetCell(1);
                             var endTimeCell = row.GetCell(2);
-                            var x4 = row.GetCell(3);    //rtCell
                             var idCell = row.GetCell(9);     //idCell
                             var idComment = row.GetCell(10); //Comment
                             var idComment2 = row.GetCell(18);
                             var colorComment = row.GetCell(11); // Color
-                            var peakStart = row.GetCell(9);     // IDcell
-                            var x12 = row.GetCell(12);
-                            var x13 = row.GetCell(13);
-                            var x14 = row.GetCell(14);
                             var istdCell = row.GetCell(17);
 
 
@@ -107,7 +102,7 @@ namespace ComponentAnalysisEditor {
                                 // missing.
                                 compoundData.Chromato_color = "Yellow";
                             }
-                            string peakID = peakStart.StringCellValue;
+                            string peakID = idCell.StringCellValue;
                             int IDlen;
                             float val;
                             if (peakID.IndexOf("Q1=") > 0)
@@ -245,9 +240,8 @@ namespace ComponentAnalysisEditor {
                     }
 
                     // The chart and list are refreshed once after all sheets are read.
-                    UIManager instance = UIManager.Instance;
-                    instance.UpdateChartSingle();
-                    instance.UpdateCompoundListParam();
+                    UIManager.Instance.UpdateChartSingle();
+                    UIManager.Instance.UpdateCompoundListParam();
 
 
                     System.Diagnostics.Debug.WriteLine("ReadArea() success");

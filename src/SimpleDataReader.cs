@@ -24,7 +24,6 @@ namespace ComponentAnalysisEditor {
                 if (!File.Exists(filePath)) {
                     throw new FileNotFoundException();
                 }
-                var dict = new SortedDictionary<int, Compound>();
                 using (var reader = File.OpenText(filePath)) {
                     index = 0;
                     SampleMetaData sampleData = ReadSampleMetaData(reader);

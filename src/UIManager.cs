@@ -248,7 +248,6 @@ namespace ComponentAnalysisEditor
             if (CurrentSelectedCompounds != null)
             {
                 var count = CurrentSelectedCompounds.Count;
-                var cou = DataManager.Instance.Samples;
                 #region series
 
               
@@ -281,7 +280,7 @@ namespace ComponentAnalysisEditor
                         s7.LineStyle.Color = Color.FromArgb(200, 255, 255, 000);    //Yellow
                         // An empty legend box is treated as "0", so the legend hides whenever any
                         // compound is selected.
-                        if (legend == null || legend.Text == "".ToString())
+                        if (legend == null || legend.Text == "")
                         {
                             legend.Text = "0";
                         }

@@ -95,7 +95,7 @@ namespace ComponentAnalysisEditor
 
                 rangeGaruda[0, 0].Value = "Sample Name";
                 rangeGaruda[0, 1].Value = "Data Name";
-                string[] a = new string[500];
+                string[] a;
                 // x is the 1-based sample counter. Area, RT and height keep two label columns, so
                 // sample x goes to column x+1 (first sample in column 2). Peak_Width keeps five
                 // label columns, so sample x goes to column x+4.
@@ -259,7 +259,7 @@ namespace ComponentAnalysisEditor
             dialog.CheckPathExists = true;
             if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                TextBox_update.Text = "Save file " + dialog.FileName.ToString();
+                TextBox_update.Text = "Save file " + dialog.FileName;
 
                 this.workbookView.GetLock();
                 try
@@ -286,13 +286,9 @@ namespace ComponentAnalysisEditor
             {
 
                 IWorksheet workSheet_Area = workbook.Worksheets["Area"];
-                IRange rangeArea = workSheet_Area.Cells;
                 IWorksheet workSheet_RT = workbook.Worksheets["RT"];
-                IRange rangeRT = workSheet_RT.Cells;
                 IWorksheet workSheet_Height = workbook.Worksheets["height"];
-                IRange rangeHeight = workSheet_Height.Cells;
                 IWorksheet workSheet_Peak_Width = workbook.Worksheets["Peak_Width"];
-                IRange range_Peak_Width = workSheet_Peak_Width.Cells;
 
                 // Only rows 2 to 5000 and columns up to ZZ are sorted. Anything beyond that stays
                 // where it is.
