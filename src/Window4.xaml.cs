@@ -388,12 +388,12 @@ namespace ComponentAnalysisEditor
                 while (oCells_area[nRow, 0].Value != null)
                 {
 
-                    IRange Seigyo = oCells_RT.Cells[nRow, 2, nRow, nCol - 1];
+                    IRange rangeRTRow = oCells_RT.Cells[nRow, 2, nRow, nCol - 1];
                     // The mean and population standard deviation are written as formulas to the
                     // right of the RT data, leaving one empty column. FIXED turns them into text
                     // with two decimals.
-                    oCells_RT[nRow, nCol + 1].Value = "=FIXED(Average(" + Seigyo + "))";
-                    oCells_RT[nRow, nCol + 2].Value = "=FIXED(Stdev.p(" + Seigyo + "))";
+                    oCells_RT[nRow, nCol + 1].Value = "=FIXED(Average(" + rangeRTRow + "))";
+                    oCells_RT[nRow, nCol + 2].Value = "=FIXED(Stdev.p(" + rangeRTRow + "))";
 
 
                     // When every RT in a row is "ND", AVERAGE returns a #DIV/0! error, and the RT
